@@ -1,0 +1,4 @@
+namespace PGui
+{
+    public enum DateType { Date, Tag }
+}

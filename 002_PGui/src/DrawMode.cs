@@ -1,0 +1,4 @@
+namespace PGui
+{
+    public enum DrawMode { Prepare, Theme, Milestone, Activity, Normal, Background };
+}

@@ -1,0 +1,4 @@
+namespace PGui
+{
+    public enum ThemeSpacing {Normal, Narrow};
+}

@@ -1,0 +1,7 @@
+namespace PGui.Util;
+/// <summary>
+/// This class holds no members.
+/// </summary>
+internal class DateExtensions
+{
+}

@@ -1,0 +1,23 @@
+using System;
+using System.IO;
+namespace PGui.Util;
+internal static class FileInfoExtensions
+{
+    public static FileInfo NewName(this FileInfo file, Func<string, string> getName)
+    {
+        var nameOnly =Path.GetFileNameWithoutExtension(file.Name);
+        var ext = Path.GetExtension(file.Name);
+        // Drops the leading dot from the extension.
+        var extension = ext.Substring(1, ext.Length-1);
+        // The new file stays in the same directory, and the dot is added again between name and
+        // extension.
+        return file.Directory.File(getName.Invoke(nameOnly)+"."+extension);
+    }
+    public static FileInfo NewNameExt(this FileInfo file, Func<string, string, string> getName)
+    {
+        var nameOnly =Path.GetFileNameWithoutExtension(file.Name);
+        var ext = Path.GetExtension(file.Name);
+        var extension = ext.Substring(1, ext.Length-1);
+        return file.Directory.File(getName.Invoke(nameOnly, extension));
+    }
+}
