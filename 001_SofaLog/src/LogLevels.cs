@@ -26,7 +26,7 @@ public class LogLevels
         {
             if (logLevel == from || logLevel == to)
             {
-                addLogLevel = !addLogLevel;
+                addLogLevel = !addLogLevel && from != to;
                 logLevels.Add(logLevel);
             }
             else if (addLogLevel)
