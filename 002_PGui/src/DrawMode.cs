@@ -1,4 +1,4 @@
-namespace PGui
+namespace PGui.Elements
 {
     public enum DrawMode { Prepare, Theme, Milestone, Activity, Normal, Background };
 }

@@ -2,11 +2,11 @@ using System;
 
 namespace PGui
 {
-    public interface ProjectPlanScale
+    public interface IProjectPlanScale
     {
         float MinY { get; }
         float MaxY { get; }
-        float DateTimeToXAxis(DateTime dateTime);
-        DateTime XAxisToDateTime(float x);
+        float DateTimeOffsetToXAxis(DateTimeOffset dateTime);
+        DateTimeOffset XAxisToDateTimeOffset(float x);
     }
 }

@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using PGui.Elements;
 using PGui.Graph;
+using PGui.Util;
+using DrawMode = PGui.Elements.DrawMode;
 
 namespace PGui {
 	/// <summary>
@@ -20,8 +23,14 @@ namespace PGui {
 		}
 
 		public String TextPrintable {
-			get { return RemoveControlChars(_text); }
+			get { return TextPrefixPrintable + RemoveControlChars(_text); }
 		}
+
+		/// <summary>
+		/// The parser's SetTextPrefixes already writes a theme's prefix into Text, so nothing is
+		/// printed before it.
+		/// </summary>
+		protected virtual string TextPrefixPrintable => "";
 
 		public override string ToString() {
 			return TextPrintable;
@@ -60,10 +69,10 @@ namespace PGui {
 			return s2.Replace("\\\\", '\\'.ToString()).Trim();
 		}
 
-		protected TextGraph _textGraph = new TextGraph();
+		protected TextGraph textGraph = new TextGraph();
 
 		public TextGraph TextGraph {
-			get { return _textGraph; }
+			get { return textGraph; }
 		}
 
 		private DateTime _textPos = DateTime.MinValue;
@@ -110,18 +119,14 @@ namespace PGui {
 
 		public virtual bool Highlight {
 			set {
-				_textGraph.Color = value ? Color.Blue : Color.Black;
+				textGraph.Color = value ? Color.Blue : Color.Black;
 				_warningTextObj.Color = value ? Color.Magenta : Color.Red;
 			}
 		}
 
 		#region Period
 
-		protected Period _period;
-
-		public Period Period {
-			get { return _period; }
-		}
+		public virtual Period Period { get; protected set; }
 
 		private TimeSpan _minLen = TimeSpan.Zero;
 
@@ -136,14 +141,14 @@ namespace PGui {
 				if (ProjectPlan == null) return true;
 				// Overlap test: the end is exclusive, so a period ending exactly at the parser's
 				// minimum date is out.
-				return (Period.EndDate.DateTime > ProjectPlan.Parser.MinDate && Period.StartDate.DateTime <= ProjectPlan.Parser.MaxDate);
+				return (Period.To > ProjectPlan.Parser.MinDate && Period.From <= ProjectPlan.Parser.MaxDate);
 			}
 		}
 
 		public virtual bool StartInDateRange {
 			get {
 				if (ProjectPlan == null) return true;
-				return (Period.StartDate.DateTime >= ProjectPlan.MinDate && Period.StartDate.DateTime <= ProjectPlan.MaxDate);
+				return (Period.From >= ProjectPlan.MinDate && Period.From <= ProjectPlan.MaxDate);
 			}
 		}
 
@@ -167,14 +172,15 @@ namespace PGui {
 
 		private Theme _originalTheme = null;
 		public Theme OriginalTheme {
-			get { return _originalTheme; }
+			// A theme's name is never moved, so its theme is its original one.
+			get { return _originalTheme ?? Theme; }
 		}
 
 		/// <summary>
 		/// The first theme ever assigned is kept as the original, even after the item is moved;
 		/// Dump in Activity uses this to show joined items.
 		/// </summary>
-		public Theme Theme {
+		public virtual Theme Theme {
 			get { return _theme; }
 			set { 
 				if (_originalTheme == null) _originalTheme = value;
@@ -183,8 +189,8 @@ namespace PGui {
 				// most one list.
 				if (_theme == value) return;
 
-				if (value != null && !value.Items.Contains(this)) value.Items.Add(this);
-				if (_theme != null && _theme.Items.Contains(this)) _theme.Items.Remove(this);
+				if (value != null && !value.ItemList.Contains(this)) value.ItemList.Add(this);
+				if (_theme != null && _theme.ItemList.Contains(this)) _theme.ItemList.Remove(this);
 				_theme = value; 
 			}
 		}
@@ -206,12 +212,15 @@ namespace PGui {
 			this.Theme = null;
 		}
 
-		private bool _show = true;
+		/// <summary>
+		/// Whether the item itself wants to be shown, whatever the date range.
+		/// </summary>
+		public virtual bool ShowLocal { get; set; } = true;
 
-		public virtual bool Show {
+		public bool Show {
 			// Items outside the parser's date range are hidden regardless of the flag.
-			get { return InDateRange && _show; }
-			set { _show = value; }
+			get { return InDateRange && ShowLocal; }
+			set { ShowLocal = value; }
 		}
 
 		private bool _showDuration = false;
@@ -221,35 +230,35 @@ namespace PGui {
 			set { _showDuration = value; }
 		}
 
-		protected float _y;
+		protected float y;
 
 		public float Y {
-			get { return _y; }
+			get { return y; }
 		}
 
-		protected float _height = 0;
+		protected float height = 0;
 
 		public float Height {
-			get { return _height; }
+			get { return height; }
 		}
 
 		public virtual bool PointInRect(int x, int y) {
-			return ((_textGraph.IsVisible && _textGraph.PointInRect(x, y)) ||
+			return ((textGraph.IsVisible && textGraph.PointInRect(x, y)) ||
 				(_warningTextObj.IsVisible && _warningTextObj.PointInRect(x, y)));
 		}
 
-		public virtual void Draw(float baseY, Graphics g, ProjectPlanScale scale, DrawMode drawMode) {
+		public virtual void Draw(float baseY, Graphics g, IProjectPlanScale scale, DrawMode drawMode) {
 			if (!Show) return;
 			switch (drawMode) {
 			case DrawMode.Prepare:
 				_warningTextObj.Text = Warning ? "!" : "";
 				// The "!" marker is centred on the start date.
-				_warningTextObj.Xref = scale.DateTimeToXAxis(Period.StartDate.DateTime);
+				_warningTextObj.Xref = scale.DateTimeOffsetToXAxis(Period.From);
 				_warningTextObj.Y = baseY;
 				_warningTextObj.MeasureText(g);
-				// Only grows the height; subclasses reset _height before calling base so this
+				// Only grows the height; subclasses reset height before calling base so this
 				// keeps the larger of item and marker.
-				_height = Math.Max(_height, _warningTextObj.Height);
+				height = Math.Max(height, _warningTextObj.Height);
 				break;
 			case DrawMode.Normal:
 				_warningTextObj.Draw(g);
@@ -259,18 +268,18 @@ namespace PGui {
 
         public abstract void Dump(string prefix, StreamWriter writer);
 		
-		private	bool _textGraphYchanged;
+		private	bool textGraphYchanged;
 		
 		/// <summary>
 		/// Repeats until a full pass moves nothing, because pushing this label down can make it hit
 		/// a label already checked.
 		/// </summary>
 		protected void PlaceTextGraph() {
-			if (!_textGraph.IsVisible) return;
+			if (!textGraph.IsVisible) return;
 
-			_textGraphYchanged = true;
-			while (_textGraphYchanged) {
-				_textGraphYchanged = false;
+			textGraphYchanged = true;
+			while (textGraphYchanged) {
+				textGraphYchanged = false;
 				foreach (ThemeItem item in Theme.Items) 
 					PlaceTextGraph(item);
 			}
@@ -279,22 +288,22 @@ namespace PGui {
 		private void PlaceTextGraph(ThemeItem item) {
 			if (!item.TextGraph.IsVisible) return;
 
-			if (item.Show && (item.TextGraph != _textGraph) && _textGraph.IntersectsWith(item.TextGraph)) {
+			if (item.Show && (item.TextGraph != textGraph) && textGraph.IntersectsWith(item.TextGraph)) {
 				// Moves below the other label with a 5 pixel gap; the loop ends only when no
 				// overlap remains.
-				_textGraph.Y = item.TextGraph.Y + item.TextGraph.Height + 5;
-				_textGraphYchanged = true;
+				textGraph.Y = item.TextGraph.Y + item.TextGraph.Height + 5;
+				textGraphYchanged = true;
 			}
 
 			// Grows this item's height to reach the lowest visible label in the row, including
 			// other items' labels.
 			float maxY = item.TextGraph.Y + item.TextGraph.Height;
-			if (maxY > _y + _height) _height = maxY - _y;
+			if (maxY > y + height) height = maxY - y;
 		}
 
 
 		public void ResetTextPos() {
-			_textGraph.ResetPos();
+			textGraph.ResetPos();
 		}
 	}
 

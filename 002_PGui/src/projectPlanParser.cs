@@ -5,6 +5,10 @@ using System.Text;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
+using PGui.Elements;
+using PGui.Parser;
+using PGui.SpecialDays;
+using PGui.Util;
 
 namespace PGui
 {
@@ -31,15 +35,19 @@ namespace PGui
 		public bool OriginalMinMaxDate { 
 			get { return _minDate == _minDateOriginal && _maxDate == _maxDateOriginal; } 
 		}
-		public DateTime MinDate { 
-			get { return _minDate.DateTime; } 
-			set { _minDate = new Date(value); }
+		public DateTimeOffset MinDate { 
+			get { return ToOffset(_minDate); } 
+			set { _minDate = ToDate(value); }
 		}
-		public DateTime MaxDate { 
-			get { return _maxDate.DateTime; } 
-			set { _maxDate = new Date(value); }
+		public DateTimeOffset MaxDate { 
+			get { return ToOffset(_maxDate); } 
+			set { _maxDate = ToDate(value); }
 		}
-		public SortedList<DateTime, SpecialDay> MoreSpecialDays { get { return _moreSpecialDays; } }
+		public SortedList<DateTimeOffset, DayOff> MoreSpecialDays { get { return _moreSpecialDays; } }
+		/// <summary>
+		/// No statement sets the time line's rows, so the default configuration is used.
+		/// </summary>
+		public TimeLineConfig TimeLineConfig { get; } = new TimeLineConfig();
 		public bool FullWeek { get { return _fullWeek; } }
 		public Statement Title { get { return _title; } }
 		public bool LinesVisible { get { return _linesVisible; } }
@@ -74,7 +82,7 @@ namespace PGui
 		private int _currentLineNo;
 		private enum LineType { Title, Theme, Milestone, Activity, None }
 		private LineType _lastLineType = LineType.None;
-		private SortedList<DateTime, SpecialDay> _moreSpecialDays = new SortedList<DateTime, SpecialDay>();
+		private SortedList<DateTimeOffset, DayOff> _moreSpecialDays = new SortedList<DateTimeOffset, DayOff>();
 		private Theme _moreSpecialDaysTheme;
 		private ThemeSpacing _themeSpacing = ThemeSpacing.Normal;
 		
@@ -394,7 +402,7 @@ namespace PGui
 							lastWarnings++;
 						}
 						
-						_prevEndDate = item.Period.EndDate;	
+						_prevEndDate = ToDate(item.Period.To);	
 					}
 				}
 			} while (warnings > lastWarnings);
@@ -442,6 +450,7 @@ namespace PGui
 				if (masterTheme.Show && masterTheme.JoinWithTheme == null)
                     themes2.Add(masterTheme);
 			}
+			_allThemes = _themes;
 			_themes = themes2;
 			
 			//
@@ -454,9 +463,12 @@ namespace PGui
 			}
 		}
 		
+		private List<Theme> _allThemes;
+		
 		private void FinallyJoinThemes(Theme masterTheme, Theme theme)
 		{
-			foreach (Theme jt in theme.JoinedThemes) {
+			// The themes joined to a theme are the ones whose JoinWithTheme points at it.
+			foreach (Theme jt in _allThemes.Where(t => t.JoinWithTheme == theme)) {
 				FinallyJoinThemes(masterTheme, jt);
 				
 				if (!jt.Show)
@@ -472,8 +484,6 @@ namespace PGui
 					i.Theme = masterTheme;
 				}
 			}
-			theme.JoinedThemes.Clear();
-			
 		}
 
 		
@@ -553,12 +563,12 @@ namespace PGui
 					foreach (ThemeItem item in theme.Items) {
 						if (item is ThemeName) continue;
 						
-						if (item.Period.StartDate.DateTime < _minDate.DateTime) {
-							_minDate = item.Period.StartDate.Clone();
+						if (item.Period.From.DateTime < _minDate.DateTime) {
+							_minDate = ToDate(item.Period.From);
 							foundSomething = true;
 						}
-						if (item.Period.EndDate.DateTime > _maxDate.DateTime) {
-							_maxDate = item.Period.EndDate.Clone();
+						if (item.Period.To.DateTime > _maxDate.DateTime) {
+							_maxDate = ToDate(item.Period.To);
 							foundSomething = true;
 						}
 					}
@@ -673,7 +683,7 @@ namespace PGui
 				bool isColorName;
 				Color c = PGuiColor.FromName(tline, out isColorName);
 				if (isColorName) {
-					CurrentTheme.DefaultColor = c;
+					CurrentTheme.Color = c;
 					return;
 				}
 			}
@@ -725,8 +735,8 @@ namespace PGui
 				if (item is Milestone) _lastLineType = LineType.Milestone; else _lastLineType = LineType.Activity;
 				
 				// we record previous end and start date
-				_prevEndDate = item.Period.EndDate;		
-				_prevStartDate = item.Period.StartDate;		
+				_prevEndDate = ToDate(item.Period.To);		
+				_prevStartDate = ToDate(item.Period.From);		
 				
 				// remove an item which is included multiple times
 				if (_currentFile != null && !IsNewThemeItem(_currentLineNo, _currentFile)) return;
@@ -764,7 +774,7 @@ namespace PGui
 		}
 		
 		private ThemeItem GetThemeItem(string statement) {
-			return GetThemeItem(statement, CurrentTheme.DefaultColor);
+			return GetThemeItem(statement, CurrentTheme.Color ?? PGuiColor.Default);
 		}
 		
 		/// <summary>
@@ -778,8 +788,9 @@ namespace PGui
 			
 			if (args.Length <= 0) return null;
 			
-			Period period = new Period();
-			period.StartDate = _prevEndDate.Clone();
+			Date startDate = _prevEndDate.Clone();
+			Date endDate = null;
+			TimeSpan duration = TimeSpan.Zero;
 			TimeSpan offset = TimeSpan.Zero;
 			Color color = defaultColor;
 			string text = "";
@@ -793,7 +804,7 @@ namespace PGui
 					// Date
 					case State.Date:
 						try {
-							period = GetPeriod(args[i]);
+							startDate = GetPeriod(args[i], out endDate);
 							warning = false;
 							offset = TimeSpan.Zero;
 							state = State.Color;
@@ -801,8 +812,7 @@ namespace PGui
 						}
 						catch (FormatException) {
 							try {
-								Date dt = GetDateTime(args[i]);
-								period.StartDate = dt;
+								startDate = GetDateTime(args[i]);
 								warning = false;
 								state = State.Offset;
 								i++;
@@ -838,7 +848,7 @@ namespace PGui
 					// Duration
 					case State.Duration:
 						try {
-							period.Duration = GetDuration(args[i]);
+							duration = GetDuration(args[i]);
 							warning = false;
 							state = State.Color;
 							i++;
@@ -848,11 +858,11 @@ namespace PGui
 							// second length follows, it is moved back to the duration, so "kw3 2w"
 							// is a two-week activity, not a milestone shifted by two weeks.
 							if (offset != TimeSpan.Zero) {
-								period.Duration = offset; 
+								duration = offset; 
 								offset = TimeSpan.Zero;
 							}
 							else 
-								period.Duration = TimeSpan.Zero;
+								duration = TimeSpan.Zero;
 							state = State.Color;
 						}
 						break;
@@ -882,13 +892,19 @@ namespace PGui
 				}
 			}
 
-			Period p = period;
-			DateTime x = p.StartDate.DateTime + offset;
-			p.StartDate.DateTime = x;
-			period = p;
+			// The offset moves the start; the item lasts its duration from there.
+			startDate.DateTime = startDate.DateTime + offset;
+			if (endDate == null) endDate = new Date(startDate.DateTime + duration);
 			
 			// A negative duration swaps start and end, so the item runs backward from its anchor.
-			if (period.Duration < TimeSpan.Zero) period.SwapStartEndDate();
+			if (endDate.DateTime < startDate.DateTime) {
+				Date anchor = startDate;
+				startDate = endDate;
+				endDate = anchor;
+			}
+			_itemStartDate = startDate;
+			_itemEndDate = endDate;
+			Period period = new Period(ToOffset(startDate), ToOffset(endDate));
 			
 			ThemeItem themeItem;
 			// A zero duration makes a milestone; anything else makes an activity.
@@ -928,6 +944,8 @@ namespace PGui
 		
 		#region daterange
 		private string _dateRangeStr;
+		private Date _itemStartDate;
+		private Date _itemEndDate;
 		private bool DateRange(string line) {
 			if (!line.ToLower().Trim().StartsWith("daterange ")) return false;
 			
@@ -938,9 +956,9 @@ namespace PGui
 			if (_dateRangeStr == null) return;
 			ThemeItem item = GetThemeItem(_dateRangeStr);
 			if (item is Activity) {
-				Activity act = (Activity)item;
-				_minDate = act.Period.StartDate.Clone();
-				_maxDate = act.Period.EndDate.Clone();
+				// The dates as parsed, so a bound given by reference keeps its DateType.
+				_minDate = _itemStartDate.Clone();
+				_maxDate = _itemEndDate.Clone();
 				_dateRangeSet = true;
 			}
 		}
@@ -955,17 +973,17 @@ namespace PGui
 		private void EvalMoreSpecialDays() {
 			_moreSpecialDaysTheme.Show = false;
 			
-			foreach (ThemeItem item in _moreSpecialDaysTheme.Items) {
+			foreach (ThemeItem item in _moreSpecialDaysTheme.ItemList) {
 				if (!item.Warning) {
-					if (!_moreSpecialDays.ContainsKey(item.Period.StartDate.DateTime)) {
+					if (!_moreSpecialDays.ContainsKey(item.Period.From)) {
 						bool checkWorkingDay = true;
 						string desc = item.Text;
 						if (item.Text.StartsWith("-")) {
 							checkWorkingDay = false;
 							desc = item.Text.Substring(1);
 						}
-						_moreSpecialDays.Add(item.Period.StartDate.DateTime, 
-						                     new SpecialDay(item.Period.StartDate.DateTime,
+						_moreSpecialDays.Add(item.Period.From, 
+						                     new DayOff(item.Period.From,
 						                                    desc,
 						                                    checkWorkingDay));
 					}
@@ -1232,8 +1250,8 @@ namespace PGui
 		private Date DateTimeFromDayWeekYear(DayOfWeek day, int week, int year)
 		{
 			Date date = new Date();
-			date.DateTime = DateLib.GetMondayFromWeek(week, year) + 
-			                DateLib.PosDayDiff(day, DayOfWeek.Monday);
+			date.DateTime = (DateLib.GetMondayFromWeek(week, year) + 
+			                DateLib.PosDayDiff(day, DayOfWeek.Monday)).DateTime;
 				
 			return date;
 		}
@@ -1293,7 +1311,7 @@ namespace PGui
 			
 
 			foreach (Theme theme in _themes) {
-				foreach (ThemeItem item in theme.Items) {
+				foreach (ThemeItem item in theme.ItemList) {
 					string[] names = item.Text.Split(':');
 					
 					foreach (string name in names) {
@@ -1302,14 +1320,14 @@ namespace PGui
 							if (item.Warning) continue;
 							
 							if (startOfTag) {
-								Date ddd = item.Period.StartDate.Clone();
+								Date ddd = ToDate(item.Period.From);
 								// The result is marked as Tag, so SetMinMaxDate still widens a
 								// date range bounded by such a reference.
 								ddd.DateType = DateType.Tag;
 								return ddd;
 							}
 							else {
-								Date ddd = item.Period.EndDate.Clone();
+								Date ddd = ToDate(item.Period.To);
 								ddd.DateType = DateType.Tag;
 								return ddd;
 							}
@@ -1328,32 +1346,43 @@ namespace PGui
 		/// at the previous end date. The end is pushed forward by one unit of its own form, so
 		/// "mar..apr" runs to the first of May and a plain day ends one day after it.
 		/// </summary>
-		private Period GetPeriod(string periodStr) {
+		private Date GetPeriod(string periodStr, out Date endDate) {
 			string[] args = periodStr.Split(PERIOD_DELIMITER, StringSplitOptions.None);
 			if (args.Length != 2) throw new FormatException("'" + periodStr + "' is not a valid period definition");
 			
-			Period period = new Period();
+			Date startDate;
 			TimeSpan unit;
 			Date d;
 			// If only the end carries a year, the end is parsed first and set as the previous end
 			// date. The year-less start then picks the year closest to that end, so "nov..feb-25"
 			// starts in November of the preceding year.
-			if (ContainsYear(args[1]) && !ContainsYear(args[0])) {
+			if (args[0] != "" && ContainsYear(args[1]) && !ContainsYear(args[0])) {
 				d = GetDateTime(args[1], out unit);
 				_prevEndDate = d;
-				period.StartDate = GetDateTime(args[0]);
+				startDate = GetDateTime(args[0]);
 			}
 			else {
-				period.StartDate = args[0] == "" ? _prevEndDate : GetDateTime(args[0]);
+				startDate = args[0] == "" ? _prevEndDate.Clone() : GetDateTime(args[0]);
 				// The start is stored as the previous end before the end is parsed, so a year-less
 				// end picks the year nearest to the start.
-				_prevEndDate = period.StartDate;
+				_prevEndDate = startDate;
 				d = GetDateTime(args[1], out unit);	
 			}
 			d.DateTime = d.DateTime + unit;
-			period.EndDate = d;		
+			endDate = d;		
 			
-			return period;
+			return startDate;
+		}
+		
+		/// <summary>
+		/// The program's dates are midnight at offset zero, like Util.DateLib.GetDate.
+		/// </summary>
+		private static DateTimeOffset ToOffset(Date date) {
+			return new DateTimeOffset(date.DateTime.Ticks, TimeSpan.Zero);
+		}
+		
+		private static Date ToDate(DateTimeOffset date) {
+			return new Date(date.DateTime);
 		}
 		
 		/// <summary>

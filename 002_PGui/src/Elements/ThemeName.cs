@@ -26,7 +26,7 @@ public class ThemeName : ThemeItem {
     /// The period always spans the parser's full min to max dates, so a setter is not supported.
     /// </summary>
     public override Period Period {
-        get => new Period(ProjectPlan.Parser.MinDate, ProjectPlan.Parser.MaxDate, activeOnly: true);
+        get => new Period(ProjectPlan.Parser.MinDate, ProjectPlan.Parser.MaxDate, adjustOrder: true);
         protected set => throw new NotImplementedException("Do not assign a period to ThemeName.");
     }
 

@@ -1,0 +1,3 @@
+namespace PGui;
+
+public enum TimeLineItemType { Normal, Weekend, SpecialDay }
