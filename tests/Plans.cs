@@ -1,4 +1,8 @@
 using PGui.Elements;
+using Xunit;
+
+// LogManager, PGui's folder in CommonApplicationData and the X display are shared by all tests.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace PGui.Tests;
 

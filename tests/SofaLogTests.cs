@@ -4,10 +4,9 @@ using Xunit;
 namespace PGui.Tests;
 
 /// <summary>
-/// LogManager is static, so every test that swaps its manager runs in this one collection and puts
-/// the previous manager back.
+/// LogManager is static, so every test puts the previous manager back; the tests of the assembly
+/// run one at a time (see Plans.cs).
 /// </summary>
-[Collection("LogManager")]
 public class SofaLogTests : IDisposable
 {
     private readonly ILogManager previousManager = LogManager.CurrentLogManager;
