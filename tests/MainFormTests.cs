@@ -204,4 +204,29 @@ public class MainFormTests
                                  .Count(pixel => pixel.R < 100);
         Assert.InRange(dateBand, 20, 2000);
     }
+
+    [Fact]
+    public void TitleAnnouncesANewVersionOnTheConfiguredUpdateServer()
+    {
+        var pguiFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PGui");
+        var ini = Path.Combine(pguiFolder, "PGui.ini");
+        var saved = File.Exists(ini) ? File.ReadAllText(ini) : null;
+        var server = NewFolder();
+        var files = server.CreateSubdirectory("PGui").CreateSubdirectory("9.0.0.0");
+        File.WriteAllText(Path.Combine(server.FullName, "PGui", "versions.txt"), "9.0.0.0;9.0.0.0/files.txt\n");
+        File.WriteAllText(Path.Combine(files.FullName, "files.txt"), "setup.exe\n");
+        File.WriteAllText(Path.Combine(files.FullName, "setup.exe"), "setup");
+        try
+        {
+            Directory.CreateDirectory(pguiFolder);
+            File.WriteAllLines(ini, new[] { "updateUrl = " + new Uri(server.FullName).AbsoluteUri, "updateVersions = versions.txt" });
+            using var form = Start(null);
+            Pump(() => form.Text.Contains("new version"), 10000);
+            Assert.EndsWith("(new version 9.0.0.0 available, press 'i' to install)", form.Text);
+        }
+        finally
+        {
+            if (saved == null) File.Delete(ini); else File.WriteAllText(ini, saved);
+        }
+    }
 }

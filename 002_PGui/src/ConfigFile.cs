@@ -14,6 +14,7 @@ namespace PGui
         public ConfigFileStringItem editor = new ConfigFileStringItem("notepad++.exe");
         public ConfigFileBoolItem noEditorCheck = new ConfigFileBoolItem();
         public ConfigFileStringItem updateVersions = new ConfigFileStringItem("versions.txt", true);
+        public ConfigFileStringItem updateUrl = new ConfigFileStringItem("https://updates.example", true);
 
         public string FullFileName
         {

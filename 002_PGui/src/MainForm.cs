@@ -149,7 +149,7 @@ public partial class MainForm : Form
         // Without the updateVersions setting, updater stays null. The timer and the 'i' key check
         // for that.
         if(this.configFile.updateVersions.Enabled) {
-            updater = new Updater("https://updates.example"
+            updater = new Updater(this.configFile.updateUrl.Value
                                 , "PGui"
                                 , this.configFile.updateVersions.Value
                                 , Application.ProductVersion);

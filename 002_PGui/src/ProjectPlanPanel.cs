@@ -20,6 +20,7 @@ public class ProjectPlanPanel : DoubleBufferedPanel
     private ProjectPlan projectPlan;
     private readonly TextGraph titleGraph = new() { FontSize = 14, FontStyle = FontStyle.Bold };
     private readonly ToolTip toolTip = new();
+    private readonly Font helpFont = new(FontFamily.GenericMonospace, 9);
     private ThemeItem highlighted;
     private float timeLineY;
 
@@ -64,8 +65,8 @@ public class ProjectPlanPanel : DoubleBufferedPanel
         g.Clear(Color.White);
         if (projectPlan == null)
         {
-            g.DrawString(HelpText, Font, Brushes.Black, 10, 10);
-            FullHeight = (int)g.MeasureString(HelpText, Font).Height + 20;
+            g.DrawString(HelpText, helpFont, Brushes.Black, 10, 10);
+            FullHeight = (int)g.MeasureString(HelpText, helpFont).Height + 20;
             return;
         }
 
