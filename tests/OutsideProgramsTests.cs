@@ -142,3 +142,26 @@ public class EditFormTests
         Assert.Null(again.SelectedFile);
     }
 }
+
+public class PollingFileSystemWatcherTests
+{
+    [Fact]
+    public void ChangedIsRaisedWhenTheLastWriteTimeChanges()
+    {
+        var file = Write(NewFolder(), "plan.txtp", "title A");
+        var watcher = new PGui.Util.PollingFileSystemWatcher(file);
+        var changed = new ManualResetEventSlim();
+        FileSystemEventArgs raised = null;
+        watcher.Changed += (sender, e) => { raised = e; changed.Set(); };
+
+        Assert.False(changed.Wait(1500));
+        File.SetLastWriteTimeUtc(file.FullName, DateTime.UtcNow.AddMinutes(1));
+        Assert.True(changed.Wait(3000));
+        Assert.Equal(file.FullName, raised.FullPath);
+
+        watcher.Close();
+        changed.Reset();
+        File.SetLastWriteTimeUtc(file.FullName, DateTime.UtcNow.AddMinutes(2));
+        Assert.False(changed.Wait(1500));
+    }
+}
