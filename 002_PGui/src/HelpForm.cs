@@ -61,6 +61,7 @@ Lengths: 3d (or t), 2w, 1m (30 days), 1y (or j); combined 2w3d; negative -2w run
         Controls.Add(textBox);
         Controls.Add(okButton);
         AcceptButton = okButton;
+        ActiveControl = okButton;
         CancelButton = okButton;
         ClientSize = new Size(760, 560);
         Text = "PGui Help";

@@ -268,7 +268,7 @@ namespace PGui {
 
         public abstract void Dump(string prefix, StreamWriter writer);
 		
-		private	bool textGraphYchanged;
+		private	bool _textGraphYchanged;
 		
 		/// <summary>
 		/// Repeats until a full pass moves nothing, because pushing this label down can make it hit
@@ -277,9 +277,9 @@ namespace PGui {
 		protected void PlaceTextGraph() {
 			if (!textGraph.IsVisible) return;
 
-			textGraphYchanged = true;
-			while (textGraphYchanged) {
-				textGraphYchanged = false;
+			_textGraphYchanged = true;
+			while (_textGraphYchanged) {
+				_textGraphYchanged = false;
 				foreach (ThemeItem item in Theme.Items) 
 					PlaceTextGraph(item);
 			}
@@ -292,7 +292,7 @@ namespace PGui {
 				// Moves below the other label with a 5 pixel gap; the loop ends only when no
 				// overlap remains.
 				textGraph.Y = item.TextGraph.Y + item.TextGraph.Height + 5;
-				textGraphYchanged = true;
+				_textGraphYchanged = true;
 			}
 
 			// Grows this item's height to reach the lowest visible label in the row, including
