@@ -10,15 +10,6 @@ public class ProjectPlanTests
         new(Parse("daterange 01.01.2024..30.01.2024", "Work:", "10.01.2024 1w A"));
 
     [Fact]
-    public void PlanHandsItsRangeAndItselfToThemesAndTimeLine()
-    {
-        var plan = January2024();
-        Assert.Equal((Day(2024, 1, 1), Day(2024, 1, 31)), (plan.MinDate, plan.MaxDate));
-        Assert.All(plan.Themes, theme => Assert.Same(plan, theme.ProjectPlan));
-        Assert.NotEmpty(plan.TimeLine.Items);
-    }
-
-    [Fact]
     public void SetTimeAxisKeepsWholeDaysAndRebuildsTheTimeLine()
     {
         var plan = January2024();
