@@ -12,9 +12,26 @@ namespace PGui.Tests;
 /// <summary>
 /// Drives MainForm as a user does, through its own event handlers, under the X display.
 /// </summary>
-public class MainFormTests
+public class MainFormTests : IDisposable
 {
     private static DateTime lastStart;
+    private static readonly string ini =
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PGui", "PGui.ini");
+    private readonly string savedIni = File.Exists(ini) ? File.ReadAllText(ini) : null;
+
+    /// <summary>
+    /// The update check reads an empty folder on this machine instead of the default server.
+    /// </summary>
+    public MainFormTests()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(ini));
+        File.WriteAllLines(ini, new[] { "updateUrl = " + new Uri(NewFolder().FullName).AbsoluteUri, "updateVersions = versions.txt" });
+    }
+
+    public void Dispose()
+    {
+        if (savedIni == null) File.Delete(ini); else File.WriteAllText(ini, savedIni);
+    }
 
     /// <summary>
     /// MainForm names its log file by the second it starts in, so each form starts in a second of
@@ -208,25 +225,15 @@ public class MainFormTests
     [Fact]
     public void TitleAnnouncesANewVersionOnTheConfiguredUpdateServer()
     {
-        var pguiFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PGui");
-        var ini = Path.Combine(pguiFolder, "PGui.ini");
-        var saved = File.Exists(ini) ? File.ReadAllText(ini) : null;
         var server = NewFolder();
         var files = server.CreateSubdirectory("PGui").CreateSubdirectory("9.0.0.0");
         File.WriteAllText(Path.Combine(server.FullName, "PGui", "versions.txt"), "9.0.0.0;9.0.0.0/files.txt\n");
         File.WriteAllText(Path.Combine(files.FullName, "files.txt"), "setup.exe\n");
         File.WriteAllText(Path.Combine(files.FullName, "setup.exe"), "setup");
-        try
-        {
-            Directory.CreateDirectory(pguiFolder);
-            File.WriteAllLines(ini, new[] { "updateUrl = " + new Uri(server.FullName).AbsoluteUri, "updateVersions = versions.txt" });
-            using var form = Start(null);
-            Pump(() => form.Text.Contains("new version"), 10000);
-            Assert.EndsWith("(new version 9.0.0.0 available, press 'i' to install)", form.Text);
-        }
-        finally
-        {
-            if (saved == null) File.Delete(ini); else File.WriteAllText(ini, saved);
-        }
+        File.WriteAllLines(ini, new[] { "updateUrl = " + new Uri(server.FullName).AbsoluteUri, "updateVersions = versions.txt" });
+
+        using var form = Start(null);
+        Pump(() => form.Text.Contains("new version"), 10000);
+        Assert.EndsWith("(new version 9.0.0.0 available, press 'i' to install)", form.Text);
     }
 }
