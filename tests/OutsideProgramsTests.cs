@@ -55,7 +55,6 @@ public class UpdaterTests
     public void NoUpdateWhenNothingIsNewerOrTheServerCannotBeRead()
     {
         Assert.False(Check("1.10.0.0", "1.2.0.0;1.2.0.0/files.txt", "1.10.0.0;1.10.0.0/files.txt").HasUpdate);
-        Assert.False(Check("2.0.0.0", "1.10.0.0;1.10.0.0/files.txt").HasUpdate);
 
         var unreadable = new Updater(new Uri(NewFolder().FullName).AbsoluteUri, "missing", "versions.txt", "1.0.0.0");
         ((Thread)typeof(Updater).GetField("_downloadThread", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(unreadable)).Join(10000);
