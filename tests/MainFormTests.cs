@@ -194,6 +194,19 @@ public class MainFormTests : IDisposable
     }
 
     [Fact]
+    public void DebugViewerOnItsOwnThreadShowsTraceOutput()
+    {
+        var viewer = new FormStartHelper<DebugViewer>();
+        System.Diagnostics.Trace.WriteLine("LoadFile: traced");
+        var box = Field<RichTextBox>(viewer.Form, "richTextBox");
+        string Shown() => (string)viewer.Form.Invoke(new Func<string>(() => box.Text));
+        Pump(() => Shown().Contains("LoadFile: traced\r\n"));
+        Assert.Contains("LoadFile: traced\r\n", Shown());
+        viewer.Form.Invoke(new Action(viewer.Form.Close));
+        viewer.WaitTerminated();
+    }
+
+    [Fact]
     public void PrintingDrawsTheWholeChartScaledWithTheDate()
     {
         using var form = Start(TwoThemePlan());

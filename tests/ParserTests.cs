@@ -176,6 +176,18 @@ public class ParserTests
         var file = Path.GetTempFileName();
         parser.DumpCalc(file);
         Assert.Equal(new[] { "Theme 'Work'", "Dev: 7 Tage, 4 Arbeitstage" }, File.ReadAllLines(file));
+
+        // Past its whole weeks the first period runs Friday to Tuesday over a weekend; 1 and 15
+        // August are holidays, and the second period ends the day before 15 August.
+        var summer = Parse(
+            "Summer:",
+            "calc T",
+            "calc Design",
+            "01.08.2025..30.09.2025 Test",
+            "01.08.2025 2w Design");
+        summer.DumpCalc(file);
+        Assert.Equal(new[] { "Theme 'Summer'", "T: 61 Tage, 41 Arbeitstage", "Design: 14 Tage, 9 Arbeitstage" },
+            File.ReadAllLines(file));
     }
 
     [Fact]
@@ -244,7 +256,10 @@ public class ParserTests
         Assert.Equal(2, recursion.LineNo);
         Assert.Contains("recursion", recursion.Message);
 
-        var missing = Assert.Throws<IncludeException>(() => new ProjectPlanParser(Write(folder, "c.txtp", "include none.txtp")));
-        Assert.Equal(1, missing.LineNo);
+        // The lines after an include are read before it is performed; the error keeps its line.
+        var missing = Assert.Throws<IncludeException>(() => new ProjectPlanParser(
+            Write(folder, "c.txtp", "01.01.2024 1w A", "include none.txtp", "\tminlen 1w", "01.02.2024 1w B")));
+        Assert.Equal(2, missing.LineNo);
+        Assert.Contains("at line 2:", missing.Message);
     }
 }

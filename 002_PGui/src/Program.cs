@@ -10,6 +10,10 @@ internal static class Program
     private static void Main(string[] args)
     {
         Application.EnableVisualStyles();
+#if DEBUG
+        // Shows Trace and Debug output on its own thread, so it already lists the start's LoadFile.
+        new FormStartHelper<DebugViewer>();
+#endif
         var mainForm = new MainForm();
         if (args.Length > 0)
         {

@@ -146,6 +146,7 @@ namespace PGui
 				}
 				
 				int lnr = 0;
+				int inclLnr = 0;
 				ParseState state = ParseState.ReadLine;
 				FileInfo inclFileInfo = null;
 				List<Theme> originalThemes = null;
@@ -175,6 +176,7 @@ namespace PGui
 								inclFileInfo = new FileInfo(GetFullFileName(fn, fileInfo.Directory));
 								
 								CheckRecursiveIncludeStatement(fileInfo, inclFileInfo, lnr);
+								inclLnr = lnr;
 								inclThemeNames.Clear();
 								// The included file parses into a fresh theme list, so that only
 								// the selected themes can be moved into the including file's
@@ -255,7 +257,7 @@ namespace PGui
 							catch (IOException e) {
 								throw new IncludeException(
 									string.Format("Include error in {0} at line {1}:\r\n{2}", 
-										fileInfo.Name, lnr, e.Message), fileInfo, lnr); 
+										fileInfo.Name, inclLnr, e.Message), fileInfo, inclLnr); 
 							}
 							
 							if (inclThemeNames.Count > 0) {

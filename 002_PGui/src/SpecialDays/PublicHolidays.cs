@@ -62,15 +62,15 @@ namespace PGui.SpecialDays
       }
 
       /// <summary>
-      /// Walks year by year from the start year until the day lies more than noOfDays after the
-      /// start, keeping only days on or after it.
+      /// Walks year by year from the start year until the day lies noOfDays or more after the
+      /// start, keeping only days on or after the start and before start + noOfDays.
       /// </summary>
       private static void AddSpecialDay(SortedList<DateTimeOffset, DayOff> specialDays,
                                              DateTimeOffset startDate, int noOfDays, GetDay getDay, string text, bool holiday)
       {
          int year = startDate.Year;
          DateTimeOffset dt;
-         while ((dt = getDay(year++)) - startDate <= new TimeSpan(noOfDays, 0, 0, 0))
+         while ((dt = getDay(year++)) - startDate < new TimeSpan(noOfDays, 0, 0, 0))
          {
             if (dt >= startDate) specialDays.Add(dt, new DayOff(dt, text, holiday));
          }

@@ -14,7 +14,7 @@ internal static class PeriodExtensions
         DateTimeOffset saturdayInSameWeek = period.From.DayInSameWeek(DayOfWeek.Saturday);
         // Adding one day makes the Sunday inclusive, so the weekend window runs from Saturday
         // midnight to Monday midnight.
-        DateTimeOffset sundayInSameWeek = period.To.DayInSameWeek(DayOfWeek.Sunday).AddDays(1);
+        DateTimeOffset sundayInSameWeek = period.From.DayInSameWeek(DayOfWeek.Sunday).AddDays(1);
         double overhead = (period.To - period.From -
                       period.From.CommonTime(period.To.AddDays(-7 * weeks), saturdayInSameWeek, sundayInSameWeek))
             .TotalDays - weeks * 2;
