@@ -54,11 +54,12 @@ public class SimpleLogManager : ILogManager, ILogFilter
     }
 
     /// <summary>
-    /// Writers, including Console.Out when added, are closed when the manager is finalized.
+    /// Writers, including Console.Out when added, are closed when the manager is finalized
+    /// while the program runs; at shutdown they are left alone, as their streams may be finalized first.
     /// </summary>
     ~SimpleLogManager()
     {
-        foreach (var writer in writers) writer.Close();
+        if (!Environment.HasShutdownStarted) foreach (var writer in writers) writer.Close();
     }
 
     public SimpleLogManager AddTarget(TextWriter writer)
