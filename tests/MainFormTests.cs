@@ -93,6 +93,13 @@ public class MainFormTests : IDisposable
         using var form = Start(null);
         Assert.Null(Panel(form).ProjectPlan);
         Assert.Equal(HelpForm.HELP_TEXT, Panel(form).HelpText);
+
+        // Keys that need a plan do nothing without one.
+        Call(form, "OnKeyDown", new KeyEventArgs(Keys.Left));
+        Call(form, "OnKeyDown", new KeyEventArgs(Keys.Right));
+        Call(form, "OnKeyPress", new KeyPressEventArgs('u'));
+        Call(form, "OnKeyPress", new KeyPressEventArgs('a'));
+        Assert.Null(Panel(form).ProjectPlan);
     }
 
     [Fact]
@@ -133,6 +140,16 @@ public class MainFormTests : IDisposable
 
         Call(form, "OnKeyDown", new KeyEventArgs(Keys.Right));
         Assert.Equal((Day(2024, 1, 16), Day(2024, 2, 15)), (panel.ProjectPlan.MinDate, panel.ProjectPlan.MaxDate));
+    }
+
+    [Fact]
+    public void ExportIsNamedAfterThePlansDateAndName()
+    {
+        var plan = Write(NewFolder(), "plan", "Work:", "01.03.2024 2w Build");
+        using var form = Start(plan);
+        var name = (string)typeof(MainForm).GetMethod("GetExportFileName", BindingFlags.NonPublic | BindingFlags.Instance)!
+                                           .Invoke(form, new object[] { "png" });
+        Assert.Equal(Path.Combine(plan.DirectoryName, $"{plan.LastWriteTime:yyyy_MM_dd}_plan.png"), name);
     }
 
     [Fact]
@@ -202,8 +219,17 @@ public class MainFormTests : IDisposable
         string Shown() => (string)viewer.Form.Invoke(new Func<string>(() => box.Text));
         Pump(() => Shown().Contains("LoadFile: traced\r\n"));
         Assert.Contains("LoadFile: traced\r\n", Shown());
+        Assert.Equal(ApartmentState.STA, viewer.Form.Invoke(new Func<ApartmentState>(() => Thread.CurrentThread.GetApartmentState())));
         viewer.Form.Invoke(new Action(viewer.Form.Close));
         viewer.WaitTerminated();
+
+        // A form that fails to start does not keep the caller waiting.
+        Assert.True(Task.Run(() => new FormStartHelper<FailingForm>()).Wait(10000));
+    }
+
+    public class FailingForm : Form
+    {
+        public FailingForm() => throw new InvalidOperationException("cannot start");
     }
 
     [Fact]

@@ -130,6 +130,8 @@ public class EditFormTests
 
         Type(form, '1');
         Assert.Null(form.SelectedFile);     // 21 is past the last file
+        foreach (var digit in "345678901") Type(form, digit);
+        Assert.Null(form.SelectedFile);     // 21345678901 is too long for a number
 
         form.Close();
         using var again = new EditForm { Files = files };

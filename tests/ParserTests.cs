@@ -89,7 +89,8 @@ public class ParserTests
             "01.03.2024 2w B",
             "01.03.2024 -2w C",
             "01.03.2024 2w3d green D",
-            "01.03.2024 E");
+            "01.03.2024 E",
+            "01.03.2024  2w F");
         Assert.Equal((Day(2024, 1, 31), Day(2024, 2, 21)), Range(parser.Item("A")));
         Assert.IsType<Activity>(parser.Item("B"));
         Assert.Equal((Day(2024, 3, 1), Day(2024, 3, 15)), Range(parser.Item("B")));
@@ -97,6 +98,7 @@ public class ParserTests
         Assert.Equal((Day(2024, 3, 1), Day(2024, 3, 18)), Range(parser.Item("D")));
         Assert.Equal(Color.Green.ToArgb(), parser.Item("D").Color.ToArgb());
         Assert.IsType<Milestone>(parser.Item("E"));
+        Assert.Equal((Day(2024, 3, 1), Day(2024, 3, 15)), Range(parser.Item("F")));
     }
 
     [Fact]
@@ -233,7 +235,8 @@ public class ParserTests
             "01.04.2024 1w Own short",
             "include missing.txtp",
             "\tor sub.txtp",
-            "\tOther");
+            "\tOther",
+            "01.05.2024 1w After the include");
 
         var parser = new ProjectPlanParser(plan);
 
@@ -242,6 +245,7 @@ public class ParserTests
         Assert.True(parser.Item("Long").Show);
         Assert.True(parser.Item("Own short").Show);
         Assert.Equal("Partner", parser.Item("Long").Theme.Name.Text);
+        Assert.Equal("Mine", parser.Item("After the include").Theme.Name.Text);
         Assert.Equal(new[] { "plan.txtp", "sub.txtp", "sub.txtp" }, parser.Files.Select(file => file.Name));
     }
 

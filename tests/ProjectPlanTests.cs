@@ -43,6 +43,17 @@ public class ProjectPlanTests
         for (var i = 0; i < 10; i++) plan.ZoomTimeAxis(Day(2024, 1, 11), 2);
         Assert.Equal(TimeSpan.FromDays(1), plan.MaxDate - plan.MinDate);
     }
+
+    [Fact]
+    public void WeekendsAreShadedAlsoWhenThePlanIsTooLongForTheWeeks()
+    {
+        var plan = new ProjectPlan(Parse("Work:", "01.03.2024 1w A", "01.03.2027 1w B"));
+        using var panel = new ProjectPlanPanel { Width = 1200, Height = 300, ProjectPlan = plan };
+        using var chart = panel.GetBitmap();
+        var shaded = Enumerable.Range(0, chart.Width).SelectMany(x => Enumerable.Range(0, chart.Height).Select(y => chart.GetPixel(x, y)))
+                               .Count(pixel => pixel.ToArgb() == System.Drawing.Color.FromArgb(230, 230, 230).ToArgb());
+        Assert.InRange(shaded, 1000, int.MaxValue);
+    }
 }
 
 public class FuncTryTests

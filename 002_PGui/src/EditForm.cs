@@ -112,10 +112,10 @@ public class EditForm : Form
         {
             try
             {
-                // Empty or non-numeric text gives UNDEFINED.
+                // Empty, non-numeric or too long text gives UNDEFINED.
                 return Int32.Parse(Selection);
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 return UNDEFINED;
             }

@@ -14,11 +14,12 @@ public class FormStartHelper<T> where T: Form, new()
     private bool _started = false;
 
     /// <summary>
-    /// Blocks until the form's Load event has fired on its own thread.
+    /// Blocks until the form's Load event has fired on its own thread, or its start has failed.
     /// </summary>
     public FormStartHelper()
     {
         _thread = new Thread(Runnable);
+        _thread.SetApartmentState(ApartmentState.STA);
         _thread.Start();
         WaitStarted();
     }
@@ -36,6 +37,7 @@ public class FormStartHelper<T> where T: Form, new()
         catch (Exception ex)
         {
             System.Diagnostics.Debug.WriteLine(ex.ToString());
+            form_Loaded(_form, EventArgs.Empty);
             return;
         }
     }

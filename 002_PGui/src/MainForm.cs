@@ -502,11 +502,11 @@ public partial class MainForm : Form
             helpForm.ShowDialog();
         } else if(str == "l") {
             colorListForm.Show();
-        } else if(str == "u") {
+        } else if(str == "u" && plan != null) {
             var fileInfo = projectFile!.NewNameExt((nameWoutExt, ext) => "dump_" + nameWoutExt + ".txt");
             plan!.Parser.DumpThemeItems(fileInfo.FullName);
             Process2.Start(EditorName, fileInfo.FullName);
-        } else if(str == "a") {
+        } else if(str == "a" && plan != null) {
             var fileInfo = projectFile!.NewNameExt((nameWoutExt, ext) => "calc_" + nameWoutExt + ".txt");
             plan!.Parser.DumpCalc(fileInfo.FullName);
             Process2.Start(EditorName, fileInfo.FullName);
@@ -549,11 +549,11 @@ public partial class MainForm : Form
         if(e.KeyCode == Keys.Left) {
             // Left and Right shift the time axis by half a unit as defined by MoveTimeAxis. The
             // next paint then re-fits the window height.
-            plan!.MoveTimeAxis(-0.5);
+            plan?.MoveTimeAxis(-0.5);
             heightDirty = true;
             projectPlanPanel.Invalidate(true);
         } else if(e.KeyCode == Keys.Right) {
-            plan!.MoveTimeAxis(0.5);
+            plan?.MoveTimeAxis(0.5);
             heightDirty = true;
             projectPlanPanel.Invalidate(true);
         } else if(e.Control && e.KeyCode == Keys.C) {
@@ -661,7 +661,7 @@ public partial class MainForm : Form
 
                 int mousex = (int)(lparam & 0xFFFF);
 
-                uint forcelong = unchecked((uint)m.LParam.ToInt32());
+                uint forcelong = unchecked((uint)m.LParam.ToInt64());
                 // The arithmetic right shift keeps the sign of the high word, so y can be negative
                 // on monitors above the primary one.
                 int mousey = ((int)forcelong & -65536) >> 16;
@@ -677,7 +677,7 @@ public partial class MainForm : Form
                     double zoomFactor = delta >= 0 ? 2.0 : 0.5;
                     // The cursor is converted to panel client coordinates and then to a date, so
                     // the zoom stays anchored at the date under the mouse.
-                    plan!.ZoomTimeAxis(projectPlanPanel.PanelScale.XAxisToDateTimeOffset(
+                    plan?.ZoomTimeAxis(projectPlanPanel.PanelScale.XAxisToDateTimeOffset(
                                            projectPlanPanel.PointToClient(mouseLocation).X)
                                      , zoomFactor);
                     heightDirty = true;

@@ -54,7 +54,7 @@ namespace PGui
         {
             int startYear = startDate.Year;
             DateTime day;
-            while ((day = getDay(startYear++)) - startDate <= new TimeSpan(noOfDays, 0, 0, 0))
+            while ((day = getDay(startYear++)) - startDate < new TimeSpan(noOfDays, 0, 0, 0))
             {
                 if (day >= startDate)
                     specialDays.Add(day, new SpecialDay(day, text, holiday));

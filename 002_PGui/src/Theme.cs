@@ -117,7 +117,7 @@ namespace PGui {
 					if (!item.Show) continue;
 					if (!item.StartInDateRange) continue;
 					if (it == null ||
-						(item.Period != null && item.Period.StartDate.DateTime < it.Period.StartDate.DateTime)) {
+						(item.Period != null && (it.Period == null || item.Period.StartDate.DateTime < it.Period.StartDate.DateTime))) {
 							it = item;
 					}
 				}

@@ -340,7 +340,7 @@ public class TimeLine
             }
             items[0].ShowAsConfigured = timeLineConfig.ShowYears;
             items[1].ShowAsConfigured = timeLineConfig.ShowMonths;
-            items[2].ShowAsConfigured = timeLineConfig.ShowWeeks;
+            items[2].ShowAsConfigured = timeLineConfig.ShowWeeks || timeLineConfig.MarkOtherDays;
             items[3].ShowAsConfigured = timeLineConfig.ShowDays;
         }
 

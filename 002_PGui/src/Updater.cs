@@ -86,7 +86,7 @@ namespace PGui
                     _hasUpdate = true;
                 }
             }
-            catch (WebException)
+            catch (Exception e) when (e is WebException || e is FormatException || e is ArgumentException)
             { }
         }
 

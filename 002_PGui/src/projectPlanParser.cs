@@ -150,6 +150,7 @@ namespace PGui
 				ParseState state = ParseState.ReadLine;
 				FileInfo inclFileInfo = null;
 				List<Theme> originalThemes = null;
+				Theme originalCurrentTheme = null;
 				SortedList<string,string> inclThemeNames = new SortedList<string, string>();
 				
 				string line = "";
@@ -182,6 +183,7 @@ namespace PGui
 								// the selected themes can be moved into the including file's
 								// themes.
 								originalThemes = _themes;
+								originalCurrentTheme = _currentTheme;
 								_themes = new List<Theme>();
 								
 								state = ParseState.IncludePrepare;
@@ -263,6 +265,7 @@ namespace PGui
 							if (inclThemeNames.Count > 0) {
 								List<Theme> inclThemes = _themes;
 								_themes = originalThemes;
+								_currentTheme = originalCurrentTheme;
 								
 								foreach (Theme inclTheme in inclThemes) {
 									// A theme that joins a selected theme, directly or through a
@@ -786,7 +789,7 @@ namespace PGui
 		/// warning.
 		/// </summary>
 		private ThemeItem GetThemeItem(string statement, Color defaultColor) {
-			string[] args = statement.Split(DELIMITERS);
+			string[] args = statement.Split(DELIMITERS, StringSplitOptions.RemoveEmptyEntries);
 			
 			if (args.Length <= 0) return null;
 			

@@ -144,8 +144,9 @@ public class Theme : IComparable<Theme>
                 }
                 else if (item.StartInDateRange)
                 {
-                    // Items without a Period can only be chosen when none has been found yet.
-                    if (firstItem == null || item.Period != null && item.Period.From < firstItem.Period.From)
+                    // Items without a Period can only be chosen when none has been found yet, and give way
+                    // to a later item with one.
+                    if (firstItem == null || item.Period != null && (firstItem.Period == null || item.Period.From < firstItem.Period.From))
                     {
                         firstItem = item;
                     }

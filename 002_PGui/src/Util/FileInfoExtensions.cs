@@ -8,7 +8,7 @@ internal static class FileInfoExtensions
         var nameOnly =Path.GetFileNameWithoutExtension(file.Name);
         var ext = Path.GetExtension(file.Name);
         // Drops the leading dot from the extension.
-        var extension = ext.Substring(1, ext.Length-1);
+        var extension = ext.TrimStart('.');
         // The new file stays in the same directory, and the dot is added again between name and
         // extension.
         return file.Directory.File(getName.Invoke(nameOnly)+"."+extension);
@@ -17,7 +17,7 @@ internal static class FileInfoExtensions
     {
         var nameOnly =Path.GetFileNameWithoutExtension(file.Name);
         var ext = Path.GetExtension(file.Name);
-        var extension = ext.Substring(1, ext.Length-1);
+        var extension = ext.TrimStart('.');
         return file.Directory.File(getName.Invoke(nameOnly, extension));
     }
 }

@@ -93,12 +93,12 @@ public class Period : IComparable<Period>
     }
 
     /// <summary>
-    /// Yields nothing if the periods only touch or if otherPeriod covers this one. [1,10) minus
-    /// [3,5) yields [1,3) and [5,10).
+    /// Yields this period if the periods only touch or do not overlap, and nothing if otherPeriod
+    /// covers this one. [1,10) minus [3,5) yields [1,3) and [5,10).
     /// </summary>
     public IEnumerable<Period> Subtract(Period otherPeriod)
     {
-        if (!Overlap(this, otherPeriod)) yield break;
+        if (!Overlap(this, otherPeriod)) { yield return this; yield break; }
 
         // Compare tStart times and overlap if necessary:
         if (this.From < otherPeriod.From)
