@@ -1,3 +1,4 @@
+using System.Reflection;
 using Sofa.Log;
 using Xunit;
 
@@ -99,6 +100,29 @@ public class SofaLogTests : IDisposable
         Assert.Equal(new[] { "to second" }, Lines(second));
         Assert.Equal("swap", LogManager.LoggerNames.Single());
         Assert.Throws<NotImplementedException>(() => logger.Owner);
+    }
+
+    [Fact]
+    public void FinalizedManagerClosesItsWritersButNotTheConsole()
+    {
+        var console = Console.Out;
+        var shown = new StringWriter();
+        Console.SetOut(shown);
+        try
+        {
+            var file = new StringWriter();
+            var manager = new SimpleLogManager().AddTarget(Console.Out).AddTarget(file);
+            typeof(SimpleLogManager).GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(manager, null);
+            GC.SuppressFinalize(manager);
+
+            Console.Write("still open");
+            Assert.Equal("still open", shown.ToString());
+            Assert.Throws<ObjectDisposedException>(() => file.Write("closed"));
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
     }
 
     [Fact]

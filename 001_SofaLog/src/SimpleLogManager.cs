@@ -34,7 +34,7 @@ public class SimpleLogManager : ILogManager, ILogFilter
 
     public IEnumerable<TextWriter> Writers => writers;
 
-    public LoggerNames LoggerNames => new LoggerNames(loggerList.LoggerNames);
+    public LoggerNames LoggerNames { get { lock (monitor) return new LoggerNames(loggerList.LoggerNames.ToList()); } }
 
     /// <summary>
     /// Creates the named logger on first request under the lock so concurrent callers share one
@@ -54,12 +54,13 @@ public class SimpleLogManager : ILogManager, ILogFilter
     }
 
     /// <summary>
-    /// Writers, including Console.Out when added, are closed when the manager is finalized
-    /// while the program runs; at shutdown they are left alone, as their streams may be finalized first.
+    /// Writers other than Console.Out, which the whole program shares, are closed when the manager
+    /// is finalized while the program runs; at shutdown they are left alone, as their streams may be
+    /// finalized first.
     /// </summary>
     ~SimpleLogManager()
     {
-        if (!Environment.HasShutdownStarted) foreach (var writer in writers) writer.Close();
+        if (!Environment.HasShutdownStarted) foreach (var writer in writers) if (writer != Console.Out) writer.Close();
     }
 
     public SimpleLogManager AddTarget(TextWriter writer)
