@@ -219,7 +219,7 @@ public class MainFormTests : IDisposable
         string Shown() => (string)viewer.Form.Invoke(new Func<string>(() => box.Text));
         Pump(() => Shown().Contains("LoadFile: traced\r\n"));
         Assert.Contains("LoadFile: traced\r\n", Shown());
-        Assert.Equal(ApartmentState.STA, viewer.Form.Invoke(new Func<ApartmentState>(() => Thread.CurrentThread.GetApartmentState())));
+        Assert.Equal(ApartmentState.STA, Field<Thread>(viewer, "_thread").GetApartmentState());
         viewer.Form.Invoke(new Action(viewer.Form.Close));
         viewer.WaitTerminated();
 
