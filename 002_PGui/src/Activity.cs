@@ -68,7 +68,7 @@ namespace PGui {
 			// Guide line runs from below the timeline down to the top of this box.
 			_lineGraph.Y = scale.MinY + ProjectPlan.TimeLine.Height + boxY / 2;
 			_lineGraph.Width = 0;
-			_lineGraph.Height = baseY - boxY - _lineGraph.Y;
+			_lineGraph.Height = baseY - boxY / 2 - _lineGraph.Y;
 			_lineGraph.IsVisible = ProjectPlan.Parser.LinesVisible;
 		}
 

@@ -32,10 +32,12 @@ public class Calc
     {
         foreach (string f in _filterList)
         {
-            // An item whose title matches several prefixes is added once for each match, so Dump
-            // counts its days that many times.
+            // An item whose title matches several prefixes is added once, at its first match.
             if (item.Text.ToLower().StartsWith(f))
+            {
                 _items.Add(item);
+                break;
+            }
         }
     }
 

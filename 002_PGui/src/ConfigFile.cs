@@ -89,7 +89,7 @@ namespace PGui
                     }
                     if (line.Contains("="))
                     {
-                        string[] splitted = line.Split('=');
+                        string[] splitted = line.Split(new[] { '=' }, 2);
                         string itemName = splitted[0].Trim();
                         string valueString = splitted[1].Trim();
                         if (_itemList.ContainsKey(itemName))

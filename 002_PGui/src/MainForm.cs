@@ -258,6 +258,7 @@ public partial class MainForm : Form
         using(watcherMonitor.EnterScope()) {
             foreach(var watcher in watchers) {
                 watcher.EnableRaisingEvents = false;
+                watcher.Dispose();
             }
             watchers.Clear();
             foreach(var watcher in pollingWatchers) {

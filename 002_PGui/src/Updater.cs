@@ -102,13 +102,15 @@ namespace PGui
                 if (aPart > bPart) return true;
                 if (aPart < bPart) return false;
             }
+            for (int i = bParts.Length; i < aParts.Length; i++)
+                if (Int32.Parse(aParts[i]) > 0) return true;
             return false;
         }
 
         private string GetPath(string fileName)
         {
             if (!fileName.Contains("/")) return "";
-            return fileName.Substring(0, fileName.IndexOf("/"));
+            return fileName.Substring(0, fileName.LastIndexOf("/"));
         }
 
         private Uri GetUri(string fileName)
@@ -136,7 +138,7 @@ namespace PGui
                 int p = line.IndexOf(';');
                 if (p == -1 || p == line.Length - 1)
                 {
-                    l.Add(line, null);
+                    l.Add(p == -1 ? line : line.Substring(0, p), null);
                 }
                 else
                 {

@@ -36,6 +36,7 @@ namespace PGui {
 		/// an unreadable file leaves them empty.
 		/// </summary>
 		private void LoadFromDisk() {
+			_windowPosFile.Refresh();
 			if (_windowPosFile.Exists) {
 				_windowPosList.Clear();
 				_windowPosLazyList.Clear();

@@ -151,7 +151,7 @@ namespace PGui
 				FileInfo inclFileInfo = null;
 				List<Theme> originalThemes = null;
 				Theme originalCurrentTheme = null;
-				SortedList<string,string> inclThemeNames = new SortedList<string, string>();
+				SortedList<string,string> inclThemeNames = new SortedList<string, string>(StringComparer.OrdinalIgnoreCase);
 				
 				string line = "";
 				while (state != ParseState.Terminate) {
@@ -938,7 +938,7 @@ namespace PGui
 			string tlen;
 			foreach (string text in texts) {
 				try {
-					tlen = text.Split(' ')[0].Trim();
+					tlen = text.Trim().Split(' ')[0];
 					GetDuration(tlen);
 					item.SetWarning(string.Format("Vorgangstext darf nicht mit einer Längenangabe (hier: {0}) beginnen.", tlen));
 					item.Text = item.Text.Replace(tlen, new string('-', tlen.Length));
@@ -954,7 +954,7 @@ namespace PGui
 		private bool DateRange(string line) {
 			if (!line.ToLower().Trim().StartsWith("daterange ")) return false;
 			
-			_dateRangeStr = line.Substring("daterange ".Length);
+			_dateRangeStr = line.Trim().Substring("daterange ".Length);
 			return true;
 		}
 		private void EvalDateRange() {
@@ -1192,7 +1192,7 @@ namespace PGui
 			// tried first and German ones second.
 			int month = months.IndexOf(monthStr.ToLower());
 			if (month == -1) month = monthsD.IndexOf(monthStr.ToLower());
-			if (month == -1) throw new FormatException(monthYear + " does not contain a valid month name");
+			if (month == -1 || month % 3 != 0 || monthStr.Length != 3) throw new FormatException(monthYear + " does not contain a valid month name");
 			
 			month /= 3;
 			++month;

@@ -111,10 +111,10 @@ public class Activity : ThemeItem
 
         lineGraph.X = start;
         // The guide starts under the time line and ends at the top of the box: with MinY 0, time
-        // line height 20 and baseY 100 it runs from 28 to 84.
+        // line height 20 and baseY 100 it runs from 28 to 92.
         lineGraph.Y = scale.MinY + ProjectPlan.TimeLine.Height + boxHeight / 2;
         lineGraph.Width = 0;
-        lineGraph.Height = baseY - boxHeight - lineGraph.Y;
+        lineGraph.Height = baseY - boxHeight / 2 - lineGraph.Y;
         lineGraph.IsVisible = ProjectPlan.Parser.LinesVisible;
     }
 

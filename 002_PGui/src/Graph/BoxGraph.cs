@@ -36,7 +36,7 @@ namespace PGui.Graph
 			{
 				// The gradient runs from Color2 to Color along FillAngle in degrees; at 90 it goes
 				// top to bottom.
-				LinearGradientBrush lgb = new(_rect, Color2, Color, FillAngle);
+				using LinearGradientBrush lgb = new(_rect, Color2, Color, FillAngle);
 				g.FillRectangle(lgb, X, Y, Width, Height);
 			}
 

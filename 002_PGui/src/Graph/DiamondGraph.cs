@@ -29,7 +29,7 @@ namespace PGui.Graph
 			points[2] = new((int)(X + Width / 2), (int)(Y + Height));
 			points[3] = new((int)(X + Width), (int)(Y + Height / 2));
 
-			LinearGradientBrush lgb = new(_rect, Color.White, Color, 90);
+			using LinearGradientBrush lgb = new(_rect, Color.White, Color, 90);
 
 			g.FillPolygon(lgb, points);
 			g.DrawPolygon(_pen, points);

@@ -42,7 +42,7 @@ public class TextGraph : GraphItem
 
     public Color Color
     {
-        set => _brush = new SolidBrush(value);
+        set { _brush.Dispose(); _brush = new SolidBrush(value); }
     }
 
     public Color BackgroundColor
@@ -58,7 +58,7 @@ public class TextGraph : GraphItem
     public string Text = "";
     private Font _font = new(FontFamily.GenericSansSerif, 9.4f);
     private StringFormat _format = new();
-    private Brush _brush = Brushes.Black;
+    private Brush _brush = new SolidBrush(Color.Black);
     public bool BorderVisible = false;
     private SolidBrush _backgroundBrush = new SolidBrush(Color.Transparent);
 

@@ -25,7 +25,7 @@ public class TriangleGraph : GraphItem
         points[1] = new Point((int)X, (int)(Y + Height));
         points[2] = new Point((int)(X + Width / 2), (int)Y);
         // The gradient runs at 90 degrees, from white at the top to Color at the tip.
-        LinearGradientBrush brush = new LinearGradientBrush(_rect, Color.White, Color, 90.0f);
+        using LinearGradientBrush brush = new LinearGradientBrush(_rect, Color.White, Color, 90.0f);
         g.FillPolygon(brush, points);
         g.DrawPolygon(_pen, points);
     }
