@@ -119,7 +119,7 @@ public class TimeLine
                 {
                     // The label uses the unclipped Monday, so a partial first week still shows its
                     // own week number.
-                    AddTimeLineTextBox(start, end, DateLib.GetWeek(startDate).ToString(), 2, TimeLineItemType.Normal);
+                    AddTimeLineTextBox(start, end, DateLib.GetWeek(startDate).ToString(), WEEK_ROW, TimeLineItemType.Normal);
                 }
 
                 startDate = endDate;
@@ -161,7 +161,7 @@ public class TimeLine
 
             var nextDate = DateLib.GetDate(yearNextMonth, nextMonth, 1);
             // cycleDate may fall mid-month for the first box; each later box starts on the 1st.
-            AddTimeLineTextBox(cycleDate, Min(nextDate, endDate), cycleDate.ToString("MMM"), 1, TimeLineItemType.Normal);
+            AddTimeLineTextBox(cycleDate, Min(nextDate, endDate), cycleDate.ToString("MMM"), MONTH_ROW, TimeLineItemType.Normal);
             cycleDate = nextDate;
         }
     }
@@ -172,7 +172,7 @@ public class TimeLine
         while (cycleDate < endDate)
         {
             var nextDate = cycleDate + TimeSpan.FromDays(1);
-            AddTimeLineTextBox(cycleDate, nextDate, cycleDate.ToString("dd"), 3, TimeLineItemType.Normal);
+            AddTimeLineTextBox(cycleDate, nextDate, cycleDate.ToString("dd"), DAY_ROW, TimeLineItemType.Normal);
             cycleDate += TimeSpan.FromDays(1);
         }
     }
@@ -274,7 +274,7 @@ public class TimeLine
             }
         }
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < NO_OF_ROWS; i++)
         {
             // A row loses its text when a cramped box sits between two that fit (". .") or two
             // cramped boxes are adjacent. A single cramped box at either end, usually a clipped
@@ -299,7 +299,7 @@ public class TimeLine
                 item.BorderVisible = layout[item.Row].ShowBorder;
             }
             item.Draw(baseY + layout.GetDrawRowNo(item.Row) * ROW_DISTANCE, g, scale, Elements.DrawMode.Normal);
-            g.DrawRectangle(Pens.Black, minX, baseY + layout.GetDrawRowNo(item.Row) * ROW_DISTANCE, maxX - minX, 16f);
+            g.DrawRectangle(Pens.Black, minX, baseY + layout.GetDrawRowNo(item.Row) * ROW_DISTANCE, maxX - minX, ROW_DISTANCE);
         }
 
         // Height reflects the layout computed above, so the marker sits under the last visible
@@ -333,15 +333,15 @@ public class TimeLine
         public RowLayout(TimeLineConfig timeLineConfig)
         {
             // Indexed by the row constants YEAR_ROW through DAY_ROW.
-            items = new RowLayoutItem[4];
-            for (int i = 0; i < 4; i++)
+            items = new RowLayoutItem[NO_OF_ROWS];
+            for (int i = 0; i < NO_OF_ROWS; i++)
             {
                 items[i] = new RowLayoutItem();
             }
-            items[0].ShowAsConfigured = timeLineConfig.ShowYears;
-            items[1].ShowAsConfigured = timeLineConfig.ShowMonths;
-            items[2].ShowAsConfigured = timeLineConfig.ShowWeeks || timeLineConfig.MarkOtherDays;
-            items[3].ShowAsConfigured = timeLineConfig.ShowDays;
+            items[YEAR_ROW].ShowAsConfigured = timeLineConfig.ShowYears;
+            items[MONTH_ROW].ShowAsConfigured = timeLineConfig.ShowMonths;
+            items[WEEK_ROW].ShowAsConfigured = timeLineConfig.ShowWeeks || timeLineConfig.MarkOtherDays;
+            items[DAY_ROW].ShowAsConfigured = timeLineConfig.ShowDays;
         }
 
         /// <summary>
