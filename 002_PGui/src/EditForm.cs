@@ -134,7 +134,7 @@ public class EditForm : Form
             _selectionBoxes[SelectedNo].SelectionStart = 0;
             // Selects the digits of the number: 12 gives Log10 ≈ 1.08, truncated to 1, plus 1 = 2.
             // Zero is handled apart because Log10(0) is negative infinity.
-            _selectionBoxes[SelectedNo].SelectionLength = SelectedNo == 0? 1: (int)Math.Truncate(Math.Log10((double) SelectedNo)) + 1;
+            _selectionBoxes[SelectedNo].SelectionLength = SelectedNo == 0? 1: (int)Math.Truncate(Math.Log10(SelectedNo)) + 1;
             _selectionBoxes[SelectedNo].Select();
         }
     }

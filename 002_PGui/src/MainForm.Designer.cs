@@ -31,7 +31,7 @@ partial class MainForm
         this.components = new System.ComponentModel.Container();
         System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
         this.helpProvider = new System.Windows.Forms.HelpProvider();
-        this.upDateTimeOffsetr = new System.Windows.Forms.Timer(this.components);
+        this.updateTimer = new System.Windows.Forms.Timer(this.components);
         this.projectPlanPanel = new ProjectPlanPanel();
         this.SuspendLayout();
         // 
@@ -39,11 +39,11 @@ partial class MainForm
         // 
         this.helpProvider.HelpNamespace = "PGuiHelp.chm";
         // 
-        // upDateTimeOffsetr
+        // updateTimer
         // 
-        this.upDateTimeOffsetr.Enabled = true;
-        this.upDateTimeOffsetr.Interval = 3000;
-        this.upDateTimeOffsetr.Tick += new System.EventHandler(UpDateTimeOffsetr_Tick);
+        this.updateTimer.Enabled = true;
+        this.updateTimer.Interval = 3000;
+        this.updateTimer.Tick += new System.EventHandler(UpdateTimer_Tick);
         // 
         // projectPlanPanel
         // 
@@ -84,5 +84,5 @@ partial class MainForm
 
     private System.Windows.Forms.HelpProvider helpProvider;
     private ProjectPlanPanel projectPlanPanel;
-    private System.Windows.Forms.Timer upDateTimeOffsetr;
+    private System.Windows.Forms.Timer updateTimer;
 }

@@ -505,11 +505,11 @@ public partial class MainForm : Form
             colorListForm.Show();
         } else if(str == "u" && plan != null) {
             var fileInfo = projectFile!.NewNameExt((nameWoutExt, ext) => "dump_" + nameWoutExt + ".txt");
-            plan!.Parser.DumpThemeItems(fileInfo.FullName);
+            plan.Parser.DumpThemeItems(fileInfo.FullName);
             Process2.Start(EditorName, fileInfo.FullName);
         } else if(str == "a" && plan != null) {
             var fileInfo = projectFile!.NewNameExt((nameWoutExt, ext) => "calc_" + nameWoutExt + ".txt");
-            plan!.Parser.DumpCalc(fileInfo.FullName);
+            plan.Parser.DumpCalc(fileInfo.FullName);
             Process2.Start(EditorName, fileInfo.FullName);
         } else if(str == "r") {
             LoadFile();
@@ -657,22 +657,22 @@ public partial class MainForm : Form
         // and x in the low word.
         if(m.Msg == 0x020A) { // WM_MOUSEWHEEL, don't know the constant in the .net framework
             unchecked {
-                ulong lparam = (ulong)m.WParam;
-                int delta = -(int)(lparam & 0xFFFF0000) >> 16;
+                ulong wparam = (ulong)m.WParam;
+                int delta = -(int)(wparam & 0xFFFF0000) >> 16;
 
-                int mousex = (int)(lparam & 0xFFFF);
+                int keyState = (int)(wparam & 0xFFFF);
 
-                uint forcelong = unchecked((uint)m.LParam.ToInt64());
+                uint lparam = unchecked((uint)m.LParam.ToInt64());
                 // The arithmetic right shift keeps the sign of the high word, so y can be negative
                 // on monitors above the primary one.
-                int mousey = ((int)forcelong & -65536) >> 16;
-                int mousex2 = (int)forcelong & 0xFFFF;
+                int mousey = ((int)lparam & -65536) >> 16;
+                int mousex = (int)lparam & 0xFFFF;
 
                 // 0x0008 is the Control key bit (MK_CONTROL) in the key-state word. With Control
                 // held, the wheel zooms the time axis; otherwise it scrolls.
-                bool controlkey = (mousex & 0x0008) != 0;
+                bool controlkey = (keyState & 0x0008) != 0;
                 if(controlkey) {
-                    var mouseLocation = new Point(mousex2, mousey);
+                    var mouseLocation = new Point(mousex, mousey);
                     // Any non-negative delta doubles the zoom and any negative delta halves it, so
                     // the size of the wheel step does not matter.
                     double zoomFactor = delta >= 0 ? 2.0 : 0.5;
@@ -735,7 +735,7 @@ public partial class MainForm : Form
     /// <summary>
     /// Every 3 s the updater is polled. The title changes only once an update is reported.
     /// </summary>
-    private void UpDateTimeOffsetr_Tick(object? sender, EventArgs e)
+    private void UpdateTimer_Tick(object? sender, EventArgs e)
     {
         if(updater == null)
             return;

@@ -155,11 +155,11 @@ namespace PGui
             FileInfo localFile = GetLocalFile(fileName);
             if (localFile == null) return;
             if (!localFile.Directory.Exists) localFile.Directory.Create();
-            FileInfo localPartirialFile = new FileInfo(localFile.FullName + ".part");
+            FileInfo localPartialFile = new FileInfo(localFile.FullName + ".part");
             if (localFile.Exists) { return; }
-            if (localPartirialFile.Exists) localPartirialFile.Delete();
-            _client.DownloadFile(remoteFile, localPartirialFile.FullName);
-            File.Move(localPartirialFile.FullName, localFile.FullName);
+            if (localPartialFile.Exists) localPartialFile.Delete();
+            _client.DownloadFile(remoteFile, localPartialFile.FullName);
+            File.Move(localPartialFile.FullName, localFile.FullName);
         }
 
         public void StartUpdate()

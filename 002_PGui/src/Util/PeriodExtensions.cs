@@ -69,8 +69,7 @@ internal static class PeriodExtensions
         int wantedDayOfWeek = (int)(dayOfWeek == DayOfWeek.Sunday ? (DayOfWeek)7 : dayOfWeek);
         int diff = wantedDayOfWeek - actualDayOfWeekOfDate;
         // The result is normalised to midnight with a zero offset.
-        var res = DateLib.GetDate(date.Year, date.Month, date.Day).AddDays(diff);
-        return res;
+        return DateLib.GetDate(date.Year, date.Month, date.Day).AddDays(diff);
     }
 
     /// <summary>
