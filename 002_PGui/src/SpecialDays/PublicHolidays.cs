@@ -28,13 +28,13 @@ namespace PGui.SpecialDays
          AddSpecialDay(specialDays, startDate, noOfDays, GetEaster, "Ostern", true);
          AddSpecialDay(specialDays, startDate, noOfDays, GetEasterMonday, "Ostermontag", true);
          AddSpecialDay(specialDays, startDate, noOfDays, GetAscension, "Auffahrt", true);
-         AddSpecialDay(specialDays, startDate, noOfDays, GetPentCost, "Pfingsten", true);
+         AddSpecialDay(specialDays, startDate, noOfDays, GetPentecost, "Pfingsten", true);
          AddSpecialDay(specialDays, startDate, noOfDays, GetWhitMonday, "Pfingstmontag", true);
          AddSpecialDay(specialDays, startDate, noOfDays, GetCorpusChristi, "Fronleichnam", true);
          AddSpecialDay(specialDays, startDate, noOfDays, GetFirstOfAugust, "1. August", true);
          AddSpecialDay(specialDays, startDate, noOfDays, GetAssumptionDay, "Mariä Himmelfahrt", true);
          AddSpecialDay(specialDays, startDate, noOfDays, GetAllhallows, "Allerheiligen", true);
-         AddSpecialDay(specialDays, startDate, noOfDays, GetAnnunciationDay, "Mariä Empfängnis", true);
+         AddSpecialDay(specialDays, startDate, noOfDays, GetImmaculateConception, "Mariä Empfängnis", true);
          AddSpecialDay(specialDays, startDate, noOfDays, GetChristmasEve, "Heiligabend", true);
          AddSpecialDay(specialDays, startDate, noOfDays, GetChristmas, "Weihnachten", true);
          AddSpecialDay(specialDays, startDate, noOfDays, GetStStephensDay, "Stephanstag", true);
@@ -137,7 +137,7 @@ namespace PGui.SpecialDays
          return GetEaster(year) + TimeSpan.FromDays(39);
       }
 
-      public static DateTimeOffset GetPentCost(int year)
+      public static DateTimeOffset GetPentecost(int year)
       {
          // Pentecost Sunday, seven weeks after Easter.
          return GetEaster(year) + TimeSpan.FromDays(49);
@@ -169,7 +169,7 @@ namespace PGui.SpecialDays
          return GetDate(year, 11, 1);
       }
 
-      public static DateTimeOffset GetAnnunciationDay(int year)
+      public static DateTimeOffset GetImmaculateConception(int year)
       {
          return GetDate(year, 12, 8);
       }
