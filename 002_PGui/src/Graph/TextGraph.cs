@@ -63,8 +63,8 @@ public class TextGraph : GraphItem
     private SolidBrush _backgroundBrush = new SolidBrush(Color.Transparent);
 
     /// <summary>
-    /// Turns the anchor Xref into the left edge: with Width 40 and Xref 100, Center gives X 60 and
-    /// Far gives X 60 as well only if Width is 40 wide to the left, i.e. 100 - 40.
+    /// Turns the anchor Xref into the left edge: with Width 40 and Xref 100, Near gives X 100,
+    /// Center gives X 80 and Far gives X 60.
     /// </summary>
     private void SyncX()
     {
