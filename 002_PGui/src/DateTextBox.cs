@@ -77,15 +77,14 @@ public class DateTextBox
         float fromX = scale.DateTimeOffsetToXAxis(Period.From);
         float toX = scale.DateTimeOffsetToXAxis(Period.To);
         float widthX = toX - fromX;
-        float constY = baseY;
         const float heightY = 16;
         boxObj.X = fromX;
-        boxObj.Y = constY;
+        boxObj.Y = baseY;
         boxObj.Width = widthX;
         boxObj.Height = heightY;
         // The label anchors at the box centre: From at 100 and To at 160 give Xref 130.
         textObj.Xref = fromX + (widthX / 2);
-        textObj.Y = constY;
+        textObj.Y = baseY;
         textObj.MeasureText(g);
     }
 

@@ -1,7 +1,4 @@
-using System.Drawing.Text;
 using System.IO;
-using System.IO.Compression;
-
 
 namespace PGui;
 

@@ -12,7 +12,7 @@ using PGui.Util;
 
 namespace PGui
 {
-	public class ProjectPlanParser : object
+	public class ProjectPlanParser
 	{
 		private enum State { Date, Period, Offset, Duration, Color, Text }
 		
@@ -449,9 +449,7 @@ namespace PGui
             //
 			// erst alle Masterthemes one particular order schreiben
 			//
-			Theme masterTheme;
-			foreach (Theme theme in _themes) {
-				masterTheme = theme;
+			foreach (Theme masterTheme in _themes) {
 				if (masterTheme.Show && masterTheme.JoinWithTheme == null)
                     themes2.Add(masterTheme);
 			}
@@ -461,9 +459,7 @@ namespace PGui
 			//
 			// Artefakte aus dem Join/Include-Process bereinigen
 			//
-            foreach (Theme theme in _themes) {
-				masterTheme = theme;
-				
+            foreach (Theme masterTheme in _themes) {
 				FinallyJoinThemes(masterTheme, masterTheme);
 			}
 		}
@@ -496,14 +492,11 @@ namespace PGui
 		{
             List<Theme> themes2 = new List<Theme>();
 			
-			Theme theme;
-			foreach (Theme t in _themes) {
-				theme = t;
+			foreach (Theme theme in _themes) {
 				if (theme.Header) themes2.Add(theme);
 			}
 			
-			foreach (Theme t in _themes) {
-				theme = t;
+			foreach (Theme theme in _themes) {
 				if (!theme.Header) themes2.Add(theme);
 			}
 			_themes = themes2;
@@ -520,9 +513,7 @@ namespace PGui
 		public void DumpCalc(string fileName) {
 			List<Theme> masterThemes = new List<Theme>();
 			
-			Theme masterTheme;
-			foreach (Theme theme in _themes) {
-				masterTheme = theme;
+			foreach (Theme masterTheme in _themes) {
 				foreach (ThemeItem item in masterTheme.Items) {
 					if (!masterThemes.Contains(item.OriginalTheme)) {
 						masterThemes.Add(item.OriginalTheme);
@@ -531,8 +522,7 @@ namespace PGui
 			}
 			
 			StreamWriter sw = new StreamWriter(fileName);
-			foreach (Theme theme in masterThemes) {
-				masterTheme = theme;
+			foreach (Theme masterTheme in masterThemes) {
 				if (masterTheme.CalcList.Count > 0)
 					sw.WriteLine("Theme '{0}'", masterTheme.Name.Text);
 				foreach (Calc calc in masterTheme.CalcList) {
@@ -553,11 +543,11 @@ namespace PGui
 		/// </summary>
 		private void SetMinMaxDate() 
 		{
-			bool a = _minDate == null;
-			bool b = _maxDate == null;
-			if (a != b) throw new ArgumentException("_minDate set and _maxDate not set or vice-versa");
+			bool noMinDate = _minDate == null;
+			bool noMaxDate = _maxDate == null;
+			if (noMinDate != noMaxDate) throw new ArgumentException("_minDate set and _maxDate not set or vice-versa");
 			
-			if (a) {
+			if (noMinDate) {
 				_minDate = new Date();
 				_minDate.DateTime = DateTime.MaxValue;
 				_maxDate = new Date();
@@ -892,7 +882,6 @@ namespace PGui
 						break;
 						
 					default:  // should never happen
-						state = state;
 						break;
 				}
 			}
@@ -1121,13 +1110,13 @@ namespace PGui
 				
 				unit = TimeSpan.FromDays(1);
 				switch (s[0].ToLower()) {
-					case "mo": return DateTimeFromDayWeekYear(DayOfWeek.Monday,     s[1]); break;
-					case "di": return DateTimeFromDayWeekYear(DayOfWeek.Tuesday,    s[1]); break;
-					case "mi": return DateTimeFromDayWeekYear(DayOfWeek.Wednesday,  s[1]); break;
-					case "do": return DateTimeFromDayWeekYear(DayOfWeek.Thursday,   s[1]); break;
-					case "fr": return DateTimeFromDayWeekYear(DayOfWeek.Friday,     s[1]); break;
-					case "sa": return DateTimeFromDayWeekYear(DayOfWeek.Saturday,   s[1]); break;
-					case "so": return DateTimeFromDayWeekYear(DayOfWeek.Sunday,     s[1]); break;
+					case "mo": return DateTimeFromDayWeekYear(DayOfWeek.Monday,     s[1]);
+					case "di": return DateTimeFromDayWeekYear(DayOfWeek.Tuesday,    s[1]);
+					case "mi": return DateTimeFromDayWeekYear(DayOfWeek.Wednesday,  s[1]);
+					case "do": return DateTimeFromDayWeekYear(DayOfWeek.Thursday,   s[1]);
+					case "fr": return DateTimeFromDayWeekYear(DayOfWeek.Friday,     s[1]);
+					case "sa": return DateTimeFromDayWeekYear(DayOfWeek.Saturday,   s[1]);
+					case "so": return DateTimeFromDayWeekYear(DayOfWeek.Sunday,     s[1]);
 					default: throw e;
 				}
 			}
@@ -1325,16 +1314,16 @@ namespace PGui
 							if (item.Warning) continue;
 							
 							if (startOfTag) {
-								Date ddd = ToDate(item.Period.From);
+								Date date = ToDate(item.Period.From);
 								// The result is marked as Tag, so SetMinMaxDate still widens a
 								// date range bounded by such a reference.
-								ddd.DateType = DateType.Tag;
-								return ddd;
+								date.DateType = DateType.Tag;
+								return date;
 							}
 							else {
-								Date ddd = ToDate(item.Period.To);
-								ddd.DateType = DateType.Tag;
-								return ddd;
+								Date date = ToDate(item.Period.To);
+								date.DateType = DateType.Tag;
+								return date;
 							}
 						}
 					}

@@ -1,9 +1,3 @@
-using System.Drawing.Text;
-
-using Sofa;
-
-using System.Text.Json;
-
 namespace PGui.Config {
     public class ConfigFileStringListItem : ConfigFileItem {
         public List<string> Value { get => _value; set => _value = value; }

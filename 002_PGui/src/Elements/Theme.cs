@@ -139,10 +139,7 @@ public class Theme : IComparable<Theme>
             ThemeItem firstItem = null;
             foreach (var item in Items)
             {
-                if (!item.Show)
-                {
-                }
-                else if (item.StartInDateRange)
+                if (item.Show && item.StartInDateRange)
                 {
                     // Items without a Period can only be chosen when none has been found yet, and give way
                     // to a later item with one.

@@ -103,8 +103,7 @@ namespace PGui.SpecialDays
       /// </summary>
       private bool TryGetPeriod_(Period period, out DateTimeOffset floorKey)
       {
-         var parameterPeriod = period;
-         var searchStart = periods.TryGetFloorKey(parameterPeriod.From, out floorKey) ? periods.IndexOfKey(floorKey) : 0;
+         var searchStart = periods.TryGetFloorKey(period.From, out floorKey) ? periods.IndexOfKey(floorKey) : 0;
          for (int i = searchStart; i < periods.Count; ++i)
          {
             floorKey = periods.Keys[i];
