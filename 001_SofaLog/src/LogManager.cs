@@ -31,8 +31,7 @@ public class LogManager
         // frames.
         var stackFrame = new StackTrace().GetFrame(1);
         var method = stackFrame.GetMethod();
-        var sofaLogger = CurrentLogManager.GetLogger(method.DeclaringType.FullName);
-        return sofaLogger;
+        return CurrentLogManager.GetLogger(method.DeclaringType.FullName);
     }
 
     public static LoggerNames LoggerNames => CurrentLogManager.LoggerNames;
