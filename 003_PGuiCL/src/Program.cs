@@ -83,8 +83,7 @@ namespace PGuiCL
             // Defaults to 1200 pixels when /w is missing or not a number.
             width = _cmdLineParser.Arg("w").GetFirstValAsInt(width);
 
-            FileInfo fileInfo = new FileInfo(projFileInfo.FullName);
-            ProjectPlan projectPlan = new ProjectPlan(new ProjectPlanParser(fileInfo));
+            ProjectPlan projectPlan = new ProjectPlan(new ProjectPlanParser(projFileInfo));
 
             ProjectPlanPanel panel = new ProjectPlanPanel();
             panel.ProjectPlan = projectPlan;
