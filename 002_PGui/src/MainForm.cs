@@ -662,7 +662,7 @@ public partial class MainForm : Form
 
                 int keyState = (int)(wparam & 0xFFFF);
 
-                uint lparam = unchecked((uint)m.LParam.ToInt64());
+                uint lparam = (uint)m.LParam.ToInt64();
                 // The arithmetic right shift keeps the sign of the high word, so y can be negative
                 // on monitors above the primary one.
                 int mousey = ((int)lparam & -65536) >> 16;
