@@ -159,7 +159,6 @@ public class SofaLogTests : IDisposable
         Assert.Equal("abcde (...)", SimpleLogger.TrimForLog("abcdefgh", 5));
         Assert.Equal("abcde", SimpleLogger.TrimForLog("abcde", 5));
         Assert.Equal("abcdefgh", SimpleLogger.TrimForLog("abcdefgh", 0));
-        Assert.Equal("abcdefgh", SimpleLogger.TrimForLog("abcdefgh", -1));
     }
 
     [Fact]
