@@ -214,13 +214,18 @@ public class MainFormTests : IDisposable
     public void DebugViewerOnItsOwnThreadShowsTraceOutput()
     {
         var viewer = new FormStartHelper<DebugViewer>();
+        // Mono's InvokeRequired can answer false on other threads, so AddText and Close then run on
+        // the caller's thread; BeginInvoke always queues to the viewer's loop. Waiting for one call
+        // through it lets the viewer finish its start before this thread writes into its box.
+        void OnViewerThread(Action action) => viewer.Form.EndInvoke(viewer.Form.BeginInvoke(action));
+        OnViewerThread(() => { });
         System.Diagnostics.Trace.WriteLine("LoadFile: traced");
         var box = Field<RichTextBox>(viewer.Form, "richTextBox");
         string Shown() => (string)viewer.Form.Invoke(new Func<string>(() => box.Text));
         Pump(() => Shown().Contains("LoadFile: traced\r\n"));
         Assert.Contains("LoadFile: traced\r\n", Shown());
         Assert.Equal(ApartmentState.STA, Field<Thread>(viewer, "_thread").GetApartmentState());
-        viewer.Form.Invoke(new Action(viewer.Form.Close));
+        OnViewerThread(viewer.Form.Close);
         viewer.WaitTerminated();
 
         // A form that fails to start does not keep the caller waiting.
